@@ -3,6 +3,10 @@ using UnityEngine;
 [System.Serializable]
 public partial class KeepOnSurface : MonoBehaviour
 {
+    public float RaycastOffset;
+    public float PivotOffset;
+    public LayerMask GroundLayer;
+
     public KeepOnSurface()
     {
         RaycastOffset = 100;

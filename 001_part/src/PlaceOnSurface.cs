@@ -3,6 +3,10 @@ using UnityEngine;
 [System.Serializable]
 public partial class PlaceOnSurface : MonoBehaviour
 {
+    public float RaycastOffset;
+    public float PivotOffset;
+    public LayerMask GroundLayer;
+
     public PlaceOnSurface()
     {
         RaycastOffset = 100;

@@ -95,7 +95,7 @@ public class Wing : MonoBehaviour {
 		m_sideFactorCurve = WingManager.instance.m_sideFactorCurve;
 
 		for (float i = 0; i < 90; i++) {
-			if(m_cLiftCurve.Evaluate(i) > m_crititalAlpha) m_crititalAlpha = i;
+			if(m_cLiftCurve.Evaluate(i) > m_cLiftCurve.Evaluate(m_crititalAlpha)) m_crititalAlpha = i;
 		}
 	}
 	
