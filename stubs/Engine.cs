@@ -83,6 +83,7 @@ namespace UnityEngine
 			s_routines.Clear();
 			Input.axes.Clear();
 			Input.buttons.Clear();
+			Input.s_held.Clear();
 		}
 
 		internal static void Resume(Routine r)
