@@ -35,13 +35,13 @@ namespace UnityEngine
 		public static void Frame()
 		{
 			Debug.lines.Clear();
-			foreach(MonoBehaviour b in Live<MonoBehaviour>().Where(b => !b.m_awoken))
+			List<MonoBehaviour> live = Live<MonoBehaviour>();
+			foreach(MonoBehaviour b in live.Where(b => !b.m_awoken))
 			{
 				b.m_awoken = true;
 				Send(b, "Awake");
 				if(b.enabled) Send(b, "OnEnable");
 			}
-			List<MonoBehaviour> live = Live<MonoBehaviour>();
 			foreach(MonoBehaviour b in live.Where(b => b.enabled && !b.m_started))
 			{
 				b.m_started = true;
