@@ -60,9 +60,10 @@ public class FlightTests
 	
 	/// <summary>
 	/// A wing held still in a 10 m/s wind along its chord, alpha 15 from its offset, open half way
-	/// (1 m between its opening points), its bodies taking 0.75 and 0.25 of its forces.
+	/// (1 m between its opening points), its bodies taking 0.75 and 0.25 of its forces; a right
+	/// arm's points are mirrored.
 	/// </summary>
-	static Wing StaticWing(Type kind, float height)
+	static Wing StaticWing(Type kind, float height, Side side = Side.Left)
 	{
 		Engine.Clear();
 		GameObject managers = new GameObject("Managers");
@@ -72,11 +73,12 @@ public class FlightTests
 		curves.m_sideFactorCurve = new AnimationCurve(new Keyframe(0, 1));
 		managers.AddComponent<Atmosphere>().m_windVelocity = new Vector3(0, -10, 0);
 		Vector3[] points = kind == typeof(WingArm)
-			? new[] { new Vector3(0, -0.5f, 0), new Vector3(0, 0.5f, 0), new Vector3(-1, -0.5f, 0) }
+			? new[] { new Vector3(0, -0.5f, 0), new Vector3(0, 0.5f, 0), new Vector3(side == Side.Left ? -1 : 1, -0.5f, 0) }
 			: new[] { new Vector3(0, 0.5f, 0), new Vector3(-0.5f, -0.5f, 0), new Vector3(0.5f, -0.5f, 0) };
 		Transform[] transforms = points.Select(p => Make(null, p + Vector3.up * height).transform).ToArray();
 		Wing wing = (Wing)Make(null, (transforms[0].position + transforms[1].position + transforms[2].position) / 3).AddComponent(kind);
 		wing.m_points = transforms;
+		wing.m_side = side;
 		wing.m_bodies = new List<Rigidbody> { Make(null, Vector3.zero).AddComponent<Rigidbody>(), Make(null, Vector3.one).AddComponent<Rigidbody>() };
 		wing.m_forceDistribution = new List<float> { 0.75f, 0.25f };
 		wing.m_wingDimensions = new Vector2(1, 1);
@@ -90,7 +92,7 @@ public class FlightTests
 	[Theory]
 	[InlineData(typeof(FadeCloud), "Fading")]
 	[InlineData(typeof(ChangeShadingInfluence), "ShadingGroupInfluence")]
-	public void CloudValueFadesOutHoldsAndFadesBackIn(Type script, string value)
+	public void CloudValueFadesOutHoldsFadesBackInAndRepeats(Type script, string value)
 	{
 		Engine.Clear();
 		GameObject cloud = new GameObject("Cloud");
@@ -105,6 +107,9 @@ public class FlightTests
 		Assert.Equal(0f, read());
 		Frames(80);
 		Assert.Equal(1f, read());
+		// One whole cycle after the first check, it is fading out again.
+		Frames(48);
+		Assert.InRange(read(), 0.7f, 0.8f);
 	}
 	
 	[Theory]
@@ -153,12 +158,14 @@ public class FlightTests
 	{
 		Ground();
 		GameObject rock = Make(null, new Vector3(0, 40, 0));
-		rock.AddComponent<KeepOnSurface>().GroundLayer = 1 << 9;
+		KeepOnSurface keep = rock.AddComponent<KeepOnSurface>();
+		keep.GroundLayer = 1 << 9;
+		keep.PivotOffset = 2;
 		Frames(1);
-		Assert.Equal(100f, rock.transform.position.y, 3);
+		Assert.Equal(102f, rock.transform.position.y, 3);
 		rock.transform.position = new Vector3(500, 40, 0);
 		Frames(1);
-		Assert.Equal(0f, rock.transform.position.y, 3);
+		Assert.Equal(2f, rock.transform.position.y, 3);
 	}
 	
 	[Fact]
@@ -204,18 +211,22 @@ public class FlightTests
 			box.layer = LayerMask.NameToLayer(layer);
 			box.AddComponent<BoxCollider>().size = new Vector3(100, 1, 100);
 		}
-		Frames(97);
-		Vector3[] positions = new Vector3[3];
-		for(int i = 0; i < 3; i++)
+		Frames(96);
+		Vector3[] positions = new Vector3[4];
+		for(int i = 0; i < 4; i++)
 		{
+			// An upward kick before the third frame gives a jerk.
+			if(i == 2) stats.rigidbody.velocity += Vector3.up;
 			Frames(1);
 			positions[i] = stats.transform.position;
 		}
-		Vector3 velocity = (positions[2] - positions[1]) / Time.deltaTime, previous = (positions[1] - positions[0]) / Time.deltaTime;
+		Vector3 velocity = (positions[3] - positions[2]) / Time.deltaTime, previous = (positions[2] - positions[1]) / Time.deltaTime;
+		Vector3 first = (positions[1] - positions[0]) / Time.deltaTime;
 		Vector3 airflow = stats.rigidbody.velocity - new Vector3(2, 0, 1);
-		Assert.Equal(positions[2].y, stats.seaLevel);
-		Assert.Equal(positions[2].y, stats.altitude, 3);
+		Assert.Equal(positions[3].y, stats.seaLevel);
+		Assert.Equal(positions[3].y, stats.altitude, 3);
 		Near(velocity - previous, stats.acceleration, 0.02f);
+		Near(velocity - 2 * previous + first, stats.jerk, 0.02f);
 		Near(airflow, stats.relativeVelocity);
 		Assert.Equal(airflow.magnitude, stats.trueAirspeed, 3);
 		Assert.Equal(Math.AngleSigned(Vector3.forward, airflow, Vector3.right), stats.angleOfAttack, 0);
@@ -230,6 +241,10 @@ public class FlightTests
 		stats.rigidbody.angularVelocity = new Vector3(0, 0, 0.3f);
 		Frames(1);
 		Assert.Equal(Vector3.zero, stats.angularVelocity);
+		// Turned head down by 30 degrees, towards the belly.
+		stats.transform.rotation = stats.transform.rotation * Quaternion.Euler(30, 0, 0);
+		Frames(1);
+		Assert.Equal(30f, stats.angleToGroundX, 2);
 	}
 	
 	[Fact]
@@ -251,11 +266,12 @@ public class FlightTests
 	}
 	
 	[Theory]
-	[InlineData(typeof(WingArm), 0f)]
-	[InlineData(typeof(WingLeg), 8500f)]
-	public void WingLiftAndDragPushItsBodies(Type kind, float height)
+	[InlineData(typeof(WingArm), 0f, Side.Left)]
+	[InlineData(typeof(WingArm), 0f, Side.Right)]
+	[InlineData(typeof(WingLeg), 8500f, Side.Left)]
+	public void WingLiftAndDragPushItsBodies(Type kind, float height, Side side)
 	{
-		Wing wing = StaticWing(kind, height);
+		Wing wing = StaticWing(kind, height, side);
 		Frames(1);
 		float density = 1.225f * Mathf.Exp(-height / 8500f);
 		// 0.5 rho v^2 S C, open half way; C is 54 times the lift curve and 16 times the drag curve.
@@ -333,11 +349,13 @@ public class FlightTests
 	{
 		PlayerController controller = Flyer();
 		Input.axes["p1_pitch"] = 1;
+		// The left yaw key alone gives a yaw of 0.5.
+		Input.axes["p1_yawLeft"] = 1;
 		Input.buttons.UnionWith(new[] { "p1_legsclose", "p1_armlclose" });
 		Frames(1);
-		Same(Quaternion.Euler(-15, 0, 0), controller.m_jointTorso.targetRotation);
-		Same(Quaternion.Euler(-43.5f, 30, -52), controller.m_jointArmLUpper.targetRotation);
-		Same(Quaternion.Euler(-21, -30, 45), controller.m_jointArmRUpper.targetRotation);
+		Same(Quaternion.Euler(-15, 0, -10), controller.m_jointTorso.targetRotation);
+		Same(Quaternion.Euler(-39, 30, -52), controller.m_jointArmLUpper.targetRotation);
+		Same(Quaternion.Euler(-36.75f, -30, 45), controller.m_jointArmRUpper.targetRotation);
 		Near(new Vector3(0, 0, -0.025f), controller.m_jointArmLUpper.targetPosition);
 		Same(Quaternion.Euler(16.9f, -26, 10), controller.m_jointLegLUpper.targetRotation);
 		Same(Quaternion.Euler(16.9f, 26, -10), controller.m_jointLegRUpper.targetRotation);
@@ -349,11 +367,12 @@ public class FlightTests
 		PlayerController controller = Flyer(true);
 		Input.axes["p1_pitch"] = 0.5f;
 		Input.axes["p1_roll"] = 0.5f;
+		Input.axes["p1_yaw"] = 0.2f;
 		Input.buttons.Add("p1_legsclose");
 		Frames(1);
 		// A diagonal push is capped at 1 and gives pitch and roll of 1/sqrt(2); roll also yaws.
 		float a = Mathf.Sqrt(0.5f);
-		Same(Quaternion.Euler(5 - 20 * a, -18 * a, -18 * a), controller.m_jointTorso.targetRotation);
+		Same(Quaternion.Euler(5 - 20 * a, -18 * a, -18 * a - 4), controller.m_jointTorso.targetRotation);
 		Same(Quaternion.Euler(15.4f * a + 1.5f, -30 * a - 26, 16), controller.m_jointLegLUpper.targetRotation);
 		Assert.Equal(0.25f * a, controller.m_wingLegUpper.rollFactor, 4);
 		
@@ -364,12 +383,12 @@ public class FlightTests
 	}
 	
 	[Fact]
-	public void StabilisationCountersPitchingUnlessSwitchedOff()
+	public void StabilisationCountersTurningUnlessSwitchedOff()
 	{
 		PlayerController controller = Flyer();
-		controller.m_body.rigidbody.angularVelocity = new Vector3(1, 0, 0);
+		controller.m_body.rigidbody.angularVelocity = controller.m_body.transform.TransformDirection(Vector3.one);
 		Frames(2);
-		Same(Quaternion.Euler(15, 0, 0), controller.m_jointTorso.targetRotation);
+		Same(Quaternion.Euler(15, 10, 10), controller.m_jointTorso.targetRotation);
 		controller.m_stabilize = false;
 		Frames(1);
 		Same(Quaternion.Euler(5, 0, 0), controller.m_jointTorso.targetRotation);
