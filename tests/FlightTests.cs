@@ -359,6 +359,15 @@ public class FlightTests
 		Near(new Vector3(0, 0, -0.025f), controller.m_jointArmLUpper.targetPosition);
 		Same(Quaternion.Euler(16.9f, -26, 10), controller.m_jointLegLUpper.targetRotation);
 		Same(Quaternion.Euler(16.9f, 26, -10), controller.m_jointLegRUpper.targetRotation);
+		
+		// Pitch down, roll and arm close together stop the lower arm and leg at their maximum.
+		controller = Flyer();
+		Input.axes["p1_pitch"] = -1;
+		Input.axes["p1_roll"] = 1;
+		Input.buttons.Add("p1_armlclose");
+		Frames(1);
+		Same(Quaternion.Euler(75, 0, 0), controller.m_jointArmLLower.targetRotation);
+		Same(Quaternion.Euler(-12, 0, 0), controller.m_jointLegRLower.targetRotation);
 	}
 	
 	[Fact]

@@ -262,6 +262,9 @@ public abstract class PlayerController : MonoBehaviour
 		m_armLUpperRoll = Mathf.Clamp(m_armLUpperRoll, -1.0f, 1.0f);
 		m_armRUpperRoll = Mathf.Clamp(m_armRUpperRoll, -1.0f, 1.0f);
 		
+		m_armLLowerPitch = Mathf.Clamp(m_armLLowerPitch, -1.0f, 1.0f);
+		m_armRLowerPitch = Mathf.Clamp(m_armRLowerPitch, -1.0f, 1.0f);
+		
 		m_armLClose = Mathf.Clamp(m_armLClose, -1.0f, 1.0f);
 		m_armRClose = Mathf.Clamp(m_armRClose, -1.0f, 1.0f);
 		
@@ -273,6 +276,9 @@ public abstract class PlayerController : MonoBehaviour
 		
 		m_legLUpperClose = Mathf.Clamp(m_legLUpperClose, -1.0f, 1.0f);
 		m_legRUpperClose = Mathf.Clamp(m_legRUpperClose, -1.0f, 1.0f);
+		
+		m_legLLowerPitch = Mathf.Clamp(m_legLLowerPitch, -1.0f, 1.0f);
+		m_legRLowerPitch = Mathf.Clamp(m_legRLowerPitch, -1.0f, 1.0f);
 		
 		m_legRollFactor = Mathf.Clamp(m_legRollFactor, -1.0f, 1.0f);
 		
