@@ -34,7 +34,7 @@ public class Wing : MonoBehaviour {
 	protected Vector3 m_velocity = Vector3.zero;
 	protected Vector3 m_localVelocity = Vector3.zero;
 	protected float m_alpha;
-	protected float m_crititalAlpha;
+	protected float m_criticalAlpha;
 	protected float m_trueAirspeed;
 	protected Vector3 m_previousPosition;
 	
@@ -95,7 +95,7 @@ public class Wing : MonoBehaviour {
 		m_sideFactorCurve = WingManager.instance.m_sideFactorCurve;
 
 		for (float i = 0; i < 90; i++) {
-			if(m_cLiftCurve.Evaluate(i) > m_cLiftCurve.Evaluate(m_crititalAlpha)) m_crititalAlpha = i;
+			if(m_cLiftCurve.Evaluate(i) > m_cLiftCurve.Evaluate(m_criticalAlpha)) m_criticalAlpha = i;
 		}
 	}
 	
@@ -103,7 +103,7 @@ public class Wing : MonoBehaviour {
 		Align();
 		// The lift line shades from green towards yellow once alpha passes the critical angle,
 		// reaching full yellow 10 degrees past it.
-		Color stallingColor = Color.Lerp(Color.green, Color.yellow, Mathf.Clamp(m_alpha - m_crititalAlpha, 0f, 90) * 0.1f);
+		Color stallingColor = Color.Lerp(Color.green, Color.yellow, Mathf.Clamp(m_alpha - m_criticalAlpha, 0f, 90) * 0.1f);
 		
 		if(Game.ShowDebug)
 		{
