@@ -119,8 +119,8 @@ public class PlayerStatistics : MonoBehaviour
 		// Angle of attack
 		Vector3 wingNormal = transform.TransformDirection(Vector3.up).normalized;
 		Vector3 velocityDir = m_relativeVelocity.normalized;
-		Vector3 localizedWingNormal = transform.TransformDirection(Vector3.right);
-		m_angleOfAttack = Math.AngleSigned(wingNormal, velocityDir, localizedWingNormal);
+		Vector3 localRight = transform.TransformDirection(Vector3.right);
+		m_angleOfAttack = Math.AngleSigned(wingNormal, velocityDir, localRight);
 		
 		// Glide ratio
 		float horizontalDistancePerSec = Mathf.Sqrt(Mathf.Pow(rigidbody.velocity.x, 2) + Mathf.Pow(rigidbody.velocity.z, 2));
@@ -132,8 +132,8 @@ public class PlayerStatistics : MonoBehaviour
 		// Angle of the body's forward axis from straight down, signed about the body's up axis.
 		m_angleToGroundY = Math.AngleSigned(Vector3.down, transform.TransformDirection(Vector3.forward), transform.TransformDirection(Vector3.up));
 		
-		Vector3 wingNormal2 = transform.TransformDirection(Vector3.up);
-		Vector3 projectedUp = new Vector3(wingNormal2.x, 0.0f, wingNormal2.z);
-		m_angleToGroundX = Math.AngleSigned(projectedUp, wingNormal2, transform.TransformDirection(Vector3.right));
+		Vector3 localUp = transform.TransformDirection(Vector3.up);
+		Vector3 projectedUp = new Vector3(localUp.x, 0.0f, localUp.z);
+		m_angleToGroundX = Math.AngleSigned(projectedUp, localUp, transform.TransformDirection(Vector3.right));
 	}
 }

@@ -149,21 +149,21 @@ public class Wing : MonoBehaviour {
 		m_alpha *= dir;
 
 		//find the air density
-		float AirDensity = m_atmosphere.AirDensityAt(transform.position);
+		float airDensity = m_atmosphere.AirDensityAt(transform.position);
 		
 		//find lift and drag
 		m_cLift = m_cLiftCurve.Evaluate(m_alpha) * m_cLiftFactor;
 		// Lift equation 0.5·ρ·v²·S·CL scaled by the open factor, e.g. ρ 1.2, v 40, S 0.5, CL 1,
 		// fully open gives 480.
-		m_lift = 0.5f * AirDensity * Mathf.Pow(m_trueAirspeed, 2) * m_surfaceArea * m_cLift * m_wingOpenFactor;
+		m_lift = 0.5f * airDensity * Mathf.Pow(m_trueAirspeed, 2) * m_surfaceArea * m_cLift * m_wingOpenFactor;
 		m_lift *= Time.deltaTime;
 		// Lift is perpendicular to both the airflow and the panel's right axis; zero airflow
 		// normalizes to a zero vector.
 		m_liftVector = Vector3.Cross(m_relativeVelocity, localRight).normalized * m_lift;
 
 		// Drag reads the same alpha, including alphaOffset and the side factor.
-		float m_cDrag = m_cDragCurve.Evaluate(alpha) * m_cDragFactor;
-		m_drag = 0.5f * AirDensity * m_trueAirspeed * m_trueAirspeed * m_surfaceArea * m_cDrag * m_wingOpenFactor;
+		float cDrag = m_cDragCurve.Evaluate(alpha) * m_cDragFactor;
+		m_drag = 0.5f * airDensity * m_trueAirspeed * m_trueAirspeed * m_surfaceArea * cDrag * m_wingOpenFactor;
 		//directs drag oppsite of velocity
 		m_dragVector = -m_relativeVelocity.normalized*m_drag*Time.deltaTime;
 		
