@@ -58,8 +58,7 @@ public class CenterOfMassFinder : MonoBehaviour {
 	/// </summary>
 	void FindCenterOfMass(){
 		Vector3 centerOfMass = Vector3.zero;
-		float numBodies = m_bodies.Count;
-		for (int i = 0; i < numBodies; i++) {
+		for (int i = 0; i < m_bodies.Count; i++) {
 			centerOfMass += m_bodies[i].mass * transform.InverseTransformPoint(m_bodies[i].transform.position);
 		}
 		centerOfMass += m_parentBody.mass * transform.InverseTransformPoint(m_parentBody.transform.position);

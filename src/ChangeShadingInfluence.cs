@@ -17,7 +17,7 @@ public partial class ChangeShadingInfluence : MonoBehaviour
 
     public virtual void OnEnable()
     {
-        m_Cloud = this.GetComponent<CS_Cloud>() as CS_Cloud;
+        m_Cloud = this.GetComponent<CS_Cloud>();
 
         if (m_Cloud != null)
             StartCoroutine(Fading());

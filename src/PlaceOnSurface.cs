@@ -14,7 +14,7 @@ public partial class PlaceOnSurface : MonoBehaviour
 
     public virtual void Start()
     {
-        var hit = new RaycastHit();
+        RaycastHit hit;
         if (Physics.Raycast(this.transform.position + Vector3.up * RaycastOffset, -Vector3.up, out hit, Mathf.Infinity, GroundLayer))
         {
             var distance = hit.distance - RaycastOffset - PivotOffset;

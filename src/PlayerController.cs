@@ -117,8 +117,6 @@ public abstract class PlayerController : MonoBehaviour
 		m_armLClose = Mathf.Sign(m_armLClose) * m_inputCurve.Evaluate(m_armLClose) * speedScale;
 		m_armRClose = Mathf.Sign(m_armRClose) * m_inputCurve.Evaluate(m_armRClose) * speedScale;
 		
-		float legClose = m_legCloseInput;
-		
 		// Shoulder movement
 		m_shoulderLPitch = m_pitchInput * 0.5f + m_rollInput - m_armLCloseInput;
 		// Roll pushes the two shoulders in opposite directions, so a roll of 1 with no pitch gives
@@ -134,8 +132,8 @@ public abstract class PlayerController : MonoBehaviour
 		m_armRUpperRoll = -m_pitchInput;
 		
 		// Arm pitch lower
-		m_armLLowerPitch = -m_pitchInput + m_rollInput * 1.0f + m_armLCloseInput * 0.5f - legClose * 0.3f;
-		m_armRLowerPitch = -m_pitchInput - m_rollInput * 1.0f + m_armRCloseInput * 0.5f - legClose * 0.3f;
+		m_armLLowerPitch = -m_pitchInput + m_rollInput * 1.0f + m_armLCloseInput * 0.5f - m_legCloseInput * 0.3f;
+		m_armRLowerPitch = -m_pitchInput - m_rollInput * 1.0f + m_armRCloseInput * 0.5f - m_legCloseInput * 0.3f;
 		
 		// Arm close
 		m_armLClose = -m_armLCloseInput * 0.35f - m_pitchInput * 0.5f + m_rollInput * (m_rollInput<0f ? 0.99f:0f);

@@ -87,7 +87,7 @@ public class PlayerStatistics : MonoBehaviour
 		// gives zero rather than dividing by zero.
 		m_velocity = Time.deltaTime>0f ? (transform.position - m_previousPosition) / Time.deltaTime : Vector3.zero;
 		// Below 1 m/s the estimate is treated as standing still.
-		if((m_velocity).sqrMagnitude < 1.0f) m_velocity = Vector3.zero;
+		if(m_velocity.sqrMagnitude < 1.0f) m_velocity = Vector3.zero;
 		
 		// Acceleration and jerk are per-frame differences, not divided by time, so they scale with
 		// frame rate.
