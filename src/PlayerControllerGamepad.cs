@@ -15,12 +15,12 @@ public class PlayerControllerGamepad : PlayerController
 		float rollInput = Input.GetAxis("p" + m_playerNumber + "_roll");
 		float yawInput = Input.GetAxis("p" + m_playerNumber + "_yaw");
 		
-		// Null-rund input
+		// Null-round input
 		float inputAngle = Mathf.Atan2(pitchInput, rollInput);
 		float inputAmount = Mathf.Clamp(Mathf.Sqrt(pitchInput*pitchInput + rollInput*rollInput), 0f, 1f);
 		
 		// The stick angle is mapped so that straight left or right gives roll ±1 and straight up
-		// or down gives roll ±... then clamped; near 45 degrees both axes are partly on.
+		// or down gives pitch ±1, then clamped; at 45 degrees both axes are fully on.
 		float tempRollInput = ((Mathf.Abs(inputAngle) - Mathf.PI/2.0f) / (Mathf.PI/2.0f)) * 2;
 		float tempPitchInput = Mathf.Sign(pitchInput) * (2.0f - Mathf.Abs(tempRollInput));
 		tempPitchInput = Mathf.Clamp(tempPitchInput, -1.0f, 1.0f);
